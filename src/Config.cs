@@ -50,7 +50,11 @@ namespace ProfQuizMobileXF
         {
             get
             {
-                return "https://quizapi.example/Api/Api2.ashx?AuthCode=YOUR_AUTH_CODE";
+                var url = "https://quizapi.example/Api/Api2.ashx?AuthCode=YOUR_AUTH_CODE";
+                // The setting QUIZ_API_HOST (e.g. http://127.0.0.1:5080) replaces the scheme and
+                // host; the path and AuthCode stay.
+                var host = Environment.GetEnvironmentVariable("QUIZ_API_HOST");
+                return string.IsNullOrEmpty(host) ? url : host.TrimEnd('/') + new Uri(url).PathAndQuery;
             }
         }
 

@@ -1,4 +1,3 @@
-using ProfQuizMobileXF.ViewModels;
 using ProfQuizMobileXF.Models;
 using ProfQuizMobileXF.Db;
 using Xamarin.Forms;
@@ -53,7 +52,7 @@ namespace ProfQuizMobileXF
         {
             var game = (Game)e.Item;
 
-            PageGame pageGame = new PageGame(repo, QuizMode.RandomOnline, profId)
+            PageGame pageGame = new PageGame(repo, QuizMode.RandomOnline, profId, -1)
             {
                 gameUserId1 = gameUserId1,
                 gameUserId2 = -2,       // Spieler kommen erst später dazu.

@@ -1,4 +1,3 @@
-using Android.Views;
 using ProfQuizMobileXF.Db;
 using ProfQuizMobileXF.Models;
 using System;

@@ -133,6 +133,16 @@ namespace ProfQuizMobileXF.Db
             return d;
         }
 
+        public Dictionary<int, long> getMainTopicsDictionary()
+        {
+            Dictionary<int, long> d = new Dictionary<int, long>();
+            foreach (MainTopic t in con.Table<MainTopic>())
+            {
+                d.Add(t.Id, t.LastModified.Ticks);
+            }
+            return d;
+        }
+
         internal Topic getTopic(int Id)
         {
             return con.Table<Topic>().Where(x => x.Id == Id).FirstOrDefault();

@@ -29,13 +29,13 @@ namespace ProfQuizMobileXF.Db
 			var TopIds = (JArray)resArr[4];
 
 			var ProfIds_load = GetIdsToLoad(ProfIds, repo.GetProfessionsDictionary());
-			var MainTopIds_load = GetIdsToLoad(MainTopIds, repo.getTopicsDictionary());
-			// Topics and main topics are both checked against the same local topics dictionary.
+			var MainTopIds_load = GetIdsToLoad(MainTopIds, repo.getMainTopicsDictionary());
+			// Topics and main topics are each checked against their own stored stamps.
 			var TopIds_load = GetIdsToLoad(TopIds, repo.getTopicsDictionary());
 			var QueIds_load = GetIdsToLoad(QueIds, repo.getQuestionsDictionary());
 			LoadDataAndStore<Profession>(ProfIds_load, repo);
-			LoadDataAndStore<Topic>(MainTopIds_load, repo); 
-			LoadDataAndStore<MainTopic>(TopIds_load, repo);
+			LoadDataAndStore<MainTopic>(MainTopIds_load, repo); 
+			LoadDataAndStore<Topic>(TopIds_load, repo);
 			LoadDataAndStore<Question>(QueIds_load, repo);
 			// Answers are fetched with the question ids, so answers of a question reload whenever
 			// that question changes.

@@ -2,16 +2,11 @@ using ProfQuizMobileXF.Db;
 using System;
 using Android.App;
 using Android.Content.PM;
-using Android.Graphics;
 using Android.OS;
 using Android.Runtime;
-using Android.Views;
-using Android.Widget;
-using ProfQuizMobileXF.Interfaces;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Acr.UserDialogs;
-using Android.Content;
 using Sentry;
 
 namespace ProfQuizMobileXF.Droid

@@ -1,0 +1,9 @@
+namespace ProfQuizMobileXF
+{
+    public enum QuizMode
+    {
+        TopicWithResults,
+        RandomWithResults,
+        RandomOnline
+    }
+}

@@ -1,0 +1,114 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using Acr.UserDialogs;
+using ProfQuizMobileXF.Droid;
+using QuizServer;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+
+namespace ProfQuizMobileXF.Tests
+{
+    /// <summary>
+    /// One run of the app as a user has it: its own personal folder (HOME), a quiz server
+    /// stand-in on this machine, and MainActivity started as Android starts it.
+    /// </summary>
+    public sealed class AppSession : IDisposable
+    {
+        public const string AuthCode = "YOUR_AUTH_CODE";
+
+        public string Home { get; }
+        public Server Server { get; private set; }
+        public MainActivity Activity { get; private set; }
+
+        public AppSession(bool withServer = true, string authCode = AuthCode, string dataPath = null)
+        {
+            Home = Path.Combine(Path.GetTempPath(), "profquiz-test-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Home);
+            Environment.SetEnvironmentVariable("HOME", Home);
+            int port = FreePort();
+            if (withServer)
+                StartServer(port, authCode, dataPath);
+            Environment.SetEnvironmentVariable("QUIZ_API_HOST", "http://127.0.0.1:" + port);
+        }
+
+        public static string DefaultData => Path.Combine(AppContext.BaseDirectory, "data.json");
+
+        /// <summary>A new server on the same port, e.g. with changed content.</summary>
+        public void StartServer(int port, string authCode = AuthCode, string dataPath = null)
+        {
+            Server?.Dispose();
+            Server = new Server(port, authCode, dataPath ?? DefaultData);
+            Server.Start();
+        }
+
+        /// <summary>Android starts MainActivity; waits until the first screen is loaded.</summary>
+        public AppSession Start()
+        {
+            Activity?.Destroy();
+            Activity = new MainActivity();
+            Activity.Create();
+            WaitUntil(() => UserDialogs.Instance.LastLoading != null && !UserDialogs.Instance.LastLoading.IsShowing);
+            Thread.Sleep(100); // the toast follows the hidden loading dialog
+            return this;
+        }
+
+        public NavigationPage Navigation => (NavigationPage)Application.Current.MainPage;
+
+        public Page Top => Navigation.CurrentPage;
+
+        public T Find<T>(string name) where T : Element => Top.FindByName<T>(name);
+
+        public Alert LastAlert => HeadlessRenderer.Alerts.LastOrDefault();
+
+        /// <summary>A finger on a view.</summary>
+        public static void Tap(View view)
+        {
+            foreach (var tap in view.GestureRecognizers.OfType<TapGestureRecognizer>())
+                tap.SendTapped(view);
+        }
+
+        public void TapRow(string listName, int index) => Find<ListView>(listName).NotifyRowTapped(index, null);
+
+        public void TapToolbar(string text) =>
+            ((IMenuItemController)Top.ToolbarItems.Concat(Navigation.ToolbarItems).First(i => i.Text == text)).Activate();
+
+        /// <summary>The "⋮" menu, then the option with this text.</summary>
+        public void Menu(string option)
+        {
+            TapToolbar("\x22ee");
+            UserDialogs.Instance.ChooseAction(option);
+        }
+
+        public static void WaitUntil(Func<bool> condition, int seconds = 30)
+        {
+            var clock = Stopwatch.StartNew();
+            while (!condition())
+            {
+                if (clock.Elapsed > TimeSpan.FromSeconds(seconds))
+                    throw new TimeoutException("The app did not get there in time.");
+                Thread.Sleep(20);
+            }
+        }
+
+        public static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        public void Dispose()
+        {
+            Activity?.Destroy();
+            Server?.Dispose();
+            try { Directory.Delete(Home, true); } catch (IOException) { }
+        }
+    }
+}
