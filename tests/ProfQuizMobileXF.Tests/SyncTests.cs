@@ -1,0 +1,85 @@
+using System.IO;
+using System.Linq;
+using Acr.UserDialogs;
+using Newtonsoft.Json.Linq;
+using ProfQuizMobileXF.Db;
+using ProfQuizMobileXF.Models;
+using SQLite;
+using Xamarin.Forms;
+using Xunit;
+
+namespace ProfQuizMobileXF.Tests
+{
+    public class SyncTests
+    {
+        static SQLiteConnection Db(AppSession app) =>
+            new SQLiteConnection(Path.Combine(app.Home, "Documents", "ProfQuiz.db"));
+
+        static string[] ProfessionRows(AppSession app) =>
+            ((ITemplatedItemsView<Cell>)app.Find<ListView>("lvProfessions")).TemplatedItems
+                .Select(c => ((ViewCell)c).FindByName<Label>("lbl2").Text).ToArray();
+
+        [Fact]
+        public void FirstStartStoresAllContentAndALaterStartFetchesOnlyWhatChanged()
+        {
+            using var app = new AppSession().Start();
+
+            Assert.Contains("DB updated", UserDialogs.Instance.Toasts);
+            Assert.Equal(new[] { "MODUL ELEKTRIK", "MODUL GRUNDLAGEN" }, ProfessionRows(app));
+            using (var db = Db(app))
+            {
+                Assert.Equal(2, db.Table<MainTopic>().Count());
+                Assert.Equal(3, db.Table<Topic>().Count());
+                Assert.Equal(8, db.Table<Question>().Count());
+                Assert.Equal(31, db.Table<Answer>().Count());
+                Assert.Equal(8, db.Table<ProfessionQuestion>().Count());
+                Assert.Equal(2, db.Table<Topic>().Single(t => t.Id == 3).MainTopic_ID);
+                Sync.SyncSomeImages(new Repo(db), new[] { 103 }).Wait();
+                Assert.Equal(1, db.Table<QImage>().Count());
+            }
+
+            // The server raises question 103 and main topic 1, whose stamp stays older than topic 1's.
+            var data = JObject.Parse(File.ReadAllText(AppSession.DefaultData));
+            data["Questions"].Single(q => (int)q["ID"] == 103)["LastModified"] = (long)data["Questions"][0]["LastModified"] + 1;
+            var mainTopic = data["MainTopics"].Single(t => (int)t["ID"] == 1);
+            mainTopic["LastModified"] = (long)mainTopic["LastModified"] + 1;
+            mainTopic["Title"] = "Elektrotechnik und Elektronik";
+            string changed = Path.Combine(app.Home, "changed.json");
+            File.WriteAllText(changed, data.ToString());
+            app.StartServer(new System.Uri(Config.ApiUrl).Port, dataPath: changed);
+
+            app.Start();
+
+            Assert.Empty(UserDialogs.Instance.Toasts);
+            Assert.Contains("GetQues [[103]]", app.Server.Calls);
+            Assert.Contains("GetAnsw [[103]]", app.Server.Calls);
+            Assert.Contains("GetMainTops [[1]]", app.Server.Calls);
+            Assert.Contains("GetTops [[]]", app.Server.Calls);
+            using (var db = Db(app))
+            {
+                Assert.Equal(0, db.Table<QImage>().Count());
+                Assert.Equal("Elektrotechnik und Elektronik", db.Table<MainTopic>().Single(t => t.Id == 1).Title);
+            }
+        }
+
+        [Fact]
+        public void UnreachableServerKeepsStoredContentAndOutdatedAppEmptiesIt()
+        {
+            using var app = new AppSession().Start();
+            int port = new System.Uri(Config.ApiUrl).Port;
+
+            app.Server.Dispose();
+            app.Start();
+            Assert.Equal("Fehler beim Laden der Daten vom Server", app.LastAlert.Title);
+            Assert.Equal(2, ProfessionRows(app).Length);
+
+            app.StartServer(port, authCode: "ANOTHER_CODE");
+            app.Start();
+            Assert.Equal("Aktualisierung", app.LastAlert.Title);
+            Assert.Empty(ProfessionRows(app));
+            using var db = Db(app);
+            Assert.Equal(0, db.Table<Question>().Count());
+            Assert.Equal(0, db.Table<Answer>().Count());
+        }
+    }
+}
