@@ -219,9 +219,9 @@ namespace ProfQuizMobileXF.Db
                 // also re-runs the query on every draw.
                 int index = rnd.Next(0, questionCount);
                 Question ques = GetQuestion(profQues.ElementAt(index).Question_id);
-                // Only an accepted, new question increments q. Question has no Equals override, so
-                // this check compares object references.
-                if (!results.Contains(ques))
+                // Only an accepted, new question increments q; each draw reads a new object, so
+                // questions are compared by Id.
+                if (!results.Any(r => r.Id == ques.Id))
                 {
                     results.Add(ques);
                     q++;
