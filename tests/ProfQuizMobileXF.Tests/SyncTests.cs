@@ -60,6 +60,12 @@ namespace ProfQuizMobileXF.Tests
                 Assert.Equal(0, db.Table<QImage>().Count());
                 Assert.Equal("Elektrotechnik und Elektronik", db.Table<MainTopic>().Single(t => t.Id == 1).Title);
             }
+
+            // Another app version drops the tables and fetches everything again.
+            AppSettings.LastAppVersion = "0.9.0";
+            app.Start();
+            Assert.Contains("DB updated", UserDialogs.Instance.Toasts);
+            Assert.Contains("GetQues [[101,102,103,104,105,106,201,202]]", app.Server.Calls);
         }
 
         [Fact]
