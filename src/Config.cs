@@ -137,8 +137,8 @@ namespace ProfQuizMobileXF
                 <li>Für jede richtige Antwort (siehe oben) erhältst du:</li>
                     <ul>
                         <li>33,3 Punkte - bei 3 Antwortmöglichkeiten</li>
-                        <li>20 Punkte - bei 4 Antwortmöglichkeiten</li>
-                        <li>25 Punkte - bei 5 Antwortmöglichkeiten</li>
+                        <li>25 Punkte - bei 4 Antwortmöglichkeiten</li>
+                        <li>20 Punkte - bei 5 Antwortmöglichkeiten</li>
                     </ul>
                 <li>Für jede falsche Antwort werden 10 Punkte abgezogen.</li>
                 <li>Du kannst aber nur zwischen 0 und 100 Punkten pro Frage erreichen.</li>

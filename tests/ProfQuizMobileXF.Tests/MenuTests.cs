@@ -66,6 +66,9 @@ namespace ProfQuizMobileXF.Tests
             string html = ((HtmlWebViewSource)app.Find<WebView>("wwGameHelp").Source).Html;
             Assert.Contains("background-color: rgba(0,255,0,0.300);", html);
             Assert.Contains("background-color: rgba(255,0,0,0.300);", html);
+            // The same rules as the scoring: 100 points shared by the answers, 10 off for each wrong one.
+            Assert.Contains("<li>25 Punkte - bei 4 Antwortmöglichkeiten</li>", html);
+            Assert.Contains("<li>20 Punkte - bei 5 Antwortmöglichkeiten</li>", html);
             Assert.Contains("Für jede falsche Antwort werden 10 Punkte abgezogen.", html);
         }
 

@@ -155,6 +155,10 @@ namespace ProfQuizMobileXF.Tests
             Assert.Equal("Gleichstrom", app.Find<Label>("lblTopic").Text);
             app.Navigation.PopAsync().Wait();
             Assert.IsType<PageTopicSel>(app.Top);
+
+            // A topic left at its last question starts over.
+            app.TapRow("lvTopics", 0);
+            Assert.Equal("Frage 1/4", app.Top.Title);
         }
 
         [Fact]

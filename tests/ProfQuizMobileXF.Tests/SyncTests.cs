@@ -24,7 +24,7 @@ namespace ProfQuizMobileXF.Tests
         {
             using var app = new AppSession().Start();
 
-            Assert.Contains("DB updated", UserDialogs.Instance.Toasts);
+            AppSession.WaitUntil(() => UserDialogs.Instance.Toasts.Contains("DB updated"));
             Assert.Equal(new[] { "MODUL ELEKTRIK", "MODUL GRUNDLAGEN" }, ProfessionRows(app));
             using (var db = Db(app))
             {
@@ -64,7 +64,7 @@ namespace ProfQuizMobileXF.Tests
             // Another app version drops the tables and fetches everything again.
             AppSettings.LastAppVersion = "0.9.0";
             app.Start();
-            Assert.Contains("DB updated", UserDialogs.Instance.Toasts);
+            AppSession.WaitUntil(() => UserDialogs.Instance.Toasts.Contains("DB updated"));
             Assert.Contains("GetQues [[101,102,103,104,105,106,201,202]]", app.Server.Calls);
         }
 
