@@ -1,12 +1,10 @@
 // Does Android's part: starts MainActivity, waits until the profession list is filled or an
 // alert shows, prints the first screen and ends the activity.
 using System;
-using System.Collections;
 using System.Diagnostics;
 using System.Linq;
 using System.Threading;
 using Acr.UserDialogs;
-using ProfQuizMobileXF;
 using ProfQuizMobileXF.Droid;
 using ProfQuizMobileXF.Models;
 using Xamarin.Forms;

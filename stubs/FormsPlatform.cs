@@ -98,9 +98,9 @@ namespace Xamarin.Forms.Platform.Android
                     ((PoppedToRootEventArgs)e).PoppedPages.LastOrDefault()?.SendDisappearing();
                     Present(navigation.CurrentPage);
                 };
-                Enable(main);
             }
-            Present(main is NavigationPage nav ? nav.CurrentPage : main);
+            Enable(main);
+            Present((main as NavigationPage)?.CurrentPage ?? main);
             main.SendAppearing();
         }
 

@@ -29,13 +29,11 @@ namespace Acr.UserDialogs
 
     public class PromptResult
     {
-        public PromptResult(bool ok, string value)
+        public PromptResult(string value)
         {
-            Ok = ok;
             Value = value;
         }
 
-        public bool Ok { get; }
         public string Value { get; }
     }
 
@@ -68,17 +66,14 @@ namespace Acr.UserDialogs
     {
         public static UserDialogs Instance { get; } = new UserDialogs();
 
-        static Func<Activity> topActivity;
-
         // A new activity starts with no dialogs shown.
         public static void Init(Activity activity)
         {
-            Init(() => activity);
+            Instance.Clear();
         }
 
-        public static void Init(Func<Activity> topActivityFunc)
+        public static void Init(Func<Activity> topActivity)
         {
-            topActivity = topActivityFunc;
             Instance.Clear();
         }
 
@@ -138,7 +133,7 @@ namespace Acr.UserDialogs
         {
             var prompt = OpenPrompt ?? throw new InvalidOperationException("No prompt is open.");
             OpenPrompt = null;
-            prompt.OnAction?.Invoke(new PromptResult(true, value));
+            prompt.OnAction?.Invoke(new PromptResult(value));
         }
 
         void Clear()

@@ -72,6 +72,12 @@ namespace ProfQuizMobileXF.Tests
                 tap.SendTapped(view);
         }
 
+        /// <summary>The answer row (1 to 5) that shows this answer on the game page.</summary>
+        public int AnswerRow(string answer) =>
+            Enumerable.Range(1, 5).First(n => Find<Label>("lblAw" + n).Text == answer);
+
+        public void Tick(string answer) => Tap(Find<Image>("imgAw" + AnswerRow(answer)));
+
         public void TapRow(string listName, int index) => Find<ListView>(listName).NotifyRowTapped(index, null);
 
         public void TapToolbar(string text) =>

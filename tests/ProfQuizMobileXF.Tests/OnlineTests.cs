@@ -30,9 +30,7 @@ namespace ProfQuizMobileXF.Tests
         {
             while (app.Top is PageGame game)
             {
-                string answer = RightAnswer[game.CurrentQiD];
-                int row = Enumerable.Range(1, 5).First(n => app.Find<Label>("lblAw" + n).Text == answer);
-                AppSession.Tap(app.Find<Image>("imgAw" + row));
+                app.Tick(RightAnswer[game.CurrentQiD]);
                 AppSession.Tap(app.Find<Image>("imgContinue"));
                 AppSession.Tap(app.Find<Image>("imgContinue"));
             }

@@ -19,14 +19,8 @@ namespace ProfQuizMobileXF.Tests
             AppSession.Tap(app.Find<Image>(mode));
         }
 
-        static void Tick(AppSession app, string answer)
-        {
-            int row = Enumerable.Range(1, 5).First(n => app.Find<Label>("lblAw" + n).Text == answer);
-            AppSession.Tap(app.Find<Image>("imgAw" + row));
-        }
-
         static Color RowColour(AppSession app, string answer) =>
-            app.Find<RelativeLayout>("rlAw" + Enumerable.Range(1, 5).First(n => app.Find<Label>("lblAw" + n).Text == answer)).BackgroundColor;
+            app.Find<RelativeLayout>("rlAw" + app.AnswerRow(answer)).BackgroundColor;
 
         static void Continue(AppSession app) => AppSession.Tap(app.Find<Image>("imgContinue"));
 
@@ -60,8 +54,8 @@ namespace ProfQuizMobileXF.Tests
                 if (Qid(app) == "QiD: 201")
                 {
                     // 4 answers, the right one and one wrong one ticked: 25 + 25 + 25 - 10.
-                    Tick(app, "Grün-Gelb");
-                    Tick(app, "Blau");
+                    app.Tick("Grün-Gelb");
+                    app.Tick("Blau");
                     Continue(app);
                     Assert.Equal(Config.Green, RowColour(app, "Grün-Gelb"));
                     Assert.Equal(Config.Red, RowColour(app, "Blau"));
@@ -70,8 +64,8 @@ namespace ProfQuizMobileXF.Tests
                 else
                 {
                     // 3 answers, only the wrong ones ticked: -30 is clamped to 0.
-                    Tick(app, "Spannung");
-                    Tick(app, "Widerstand");
+                    app.Tick("Spannung");
+                    app.Tick("Widerstand");
                     Continue(app);
                     Assert.Equal(Config.Red, RowColour(app, "Stromstärke"));
                 }
