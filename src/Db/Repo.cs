@@ -301,6 +301,7 @@ namespace ProfQuizMobileXF.Db
         {
             con.DeleteAll<Profession>();
             con.DeleteAll<Topic>();
+            con.DeleteAll<MainTopic>();
             con.DeleteAll<Question>();
             con.DeleteAll<Answer>();
             con.DeleteAll<ProfessionQuestion>();

@@ -33,16 +33,16 @@ namespace ProfQuizMobileXF.Db
 			// Topics and main topics are each checked against their own stored stamps.
 			var TopIds_load = GetIdsToLoad(TopIds, repo.getTopicsDictionary());
 			var QueIds_load = GetIdsToLoad(QueIds, repo.getQuestionsDictionary());
-			LoadDataAndStore<Profession>(ProfIds_load, repo);
-			LoadDataAndStore<MainTopic>(MainTopIds_load, repo); 
-			LoadDataAndStore<Topic>(TopIds_load, repo);
-			LoadDataAndStore<Question>(QueIds_load, repo);
+			await LoadDataAndStore<Profession>(ProfIds_load, repo);
+			await LoadDataAndStore<MainTopic>(MainTopIds_load, repo); 
+			await LoadDataAndStore<Topic>(TopIds_load, repo);
+			await LoadDataAndStore<Question>(QueIds_load, repo);
 			// Answers are fetched with the question ids, so answers of a question reload whenever
 			// that question changes.
-			LoadDataAndStore<Answer>(QueIds_load, repo);
+			await LoadDataAndStore<Answer>(QueIds_load, repo);
 			// Profession-question links carry no change stamp, so every listed id is requested on
 			// each sync.
-			LoadDataAndStore<ProfessionQuestion>(PQIds.ToObject<int[]>(), repo);
+			await LoadDataAndStore<ProfessionQuestion>(PQIds.ToObject<int[]>(), repo);
 
 			// Stored images of changed questions are dropped here; SyncSomeImages loads them again
 			// on request.
@@ -51,7 +51,7 @@ namespace ProfQuizMobileXF.Db
 
 		public static async Task SyncSomeImages(Repo repo, int[] QuesIds)
 		{
-			LoadDataAndStore<QImage>(QuesIds, repo);
+			await LoadDataAndStore<QImage>(QuesIds, repo);
 		}
 
 		public static async Task<bool> SendFeedback(string App, string Name, string Email, string Message)
@@ -93,10 +93,10 @@ namespace ProfQuizMobileXF.Db
 
 
 		/// <summary>
-		/// async void: the caller cannot await this, so DoSync returns before these loads and
-		/// stores finish and their exceptions do not reach the caller.
+		/// Awaited by its callers, so DoSync returns after these loads and stores finish and their
+		/// exceptions reach the caller.
 		/// </summary>
-		private static async void LoadDataAndStore<DbType>(int[] Ids, Repo repo)  where DbType : IModel
+		private static async Task LoadDataAndStore<DbType>(int[] Ids, Repo repo)  where DbType : IModel
 		{
 			Stopwatch sw = new Stopwatch();
 			sw.Start();
@@ -171,7 +171,7 @@ namespace ProfQuizMobileXF.Db
 			JObject jo;
 			try
 			{
-				HttpClient httpClient = new HttpClient();
+				using HttpClient httpClient = new HttpClient();
 				httpClient.BaseAddress = new Uri(Config.ApiUrl);
 				httpClient.DefaultRequestHeaders.Accept.Add(
 					new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("application/json"));
@@ -179,9 +179,9 @@ namespace ProfQuizMobileXF.Db
 				// The request id is always 1; the method name is placed into the JSON text as it
 				// is given.
 				HttpContent mycontent = new StringContent("{ \"jsonrpc\": \"2.0\", \"method\": \"" + MethodName + "\", \"params\": " + Params + ", \"id\": 1}");
-				// .Result blocks the calling thread until the response arrives, within the 30 s
-				// timeout.
-				callResult = await httpClient.PostAsync("", mycontent).Result.Content.ReadAsStringAsync();
+				// Awaited, so the calling thread is not blocked while the response arrives, within the
+				// 30 s timeout.
+				callResult = await (await httpClient.PostAsync("", mycontent)).Content.ReadAsStringAsync();
 				jo = JObject.Parse(callResult);
 			}
 			catch (Exception exc)

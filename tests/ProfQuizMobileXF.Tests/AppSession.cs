@@ -90,6 +90,10 @@ namespace ProfQuizMobileXF.Tests
             UserDialogs.Instance.ChooseAction(option);
         }
 
+        /// <summary>Waits until the list on the top page shows items other than these, as when its load returns.</summary>
+        public void WaitForNewItems(string listName, object oldItems = null) =>
+            WaitUntil(() => Find<ListView>(listName)?.ItemsSource is object items && items != oldItems);
+
         public static void WaitUntil(Func<bool> condition, int seconds = 30)
         {
             var clock = Stopwatch.StartNew();

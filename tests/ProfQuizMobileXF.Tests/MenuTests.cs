@@ -43,6 +43,7 @@ namespace ProfQuizMobileXF.Tests
             app.Find<Entry>("txtName").Text = "Max";
             app.Find<Entry>("txtEmail").Text = "max@quiz.example";
             SendFeedback(app, "Frage unklar");
+            AppSession.WaitUntil(() => app.Top is PageGame);
             var sent = app.Server.Feedback.Single().Select(v => (string)v).ToArray();
             Assert.Equal("os=Android-15 appV=" + AppSettings.AppVersion + ",dev/mod=Headless stand-in, devId="
                 + Plugin.DeviceInfo.CrossDeviceInfo.Current.Id, sent[0]);
@@ -54,6 +55,7 @@ namespace ProfQuizMobileXF.Tests
             app.Menu("Feedback senden");
             Assert.False(app.Find<Label>("lblNoteQuestion").IsVisible);
             SendFeedback(app, "Danke für das Quiz");
+            AppSession.WaitUntil(() => app.Top is PageTopicSel);
             Assert.EndsWith("(Screen=ProfQuizMobileXF.PageTopicSel)\r\nDanke für das Quiz", (string)app.Server.Feedback.Last()[3]);
         }
 

@@ -79,6 +79,16 @@ namespace ProfQuizMobileXF.Tests
             Assert.Equal("Fehler beim Laden der Daten vom Server", app.LastAlert.Title);
             Assert.Equal(2, ProfessionRows(app).Length);
 
+            // A load that fails after the ids came is told the same way.
+            var data = JObject.Parse(File.ReadAllText(AppSession.DefaultData));
+            data.Remove("Answers");
+            string broken = Path.Combine(app.Home, "broken.json");
+            File.WriteAllText(broken, data.ToString());
+            app.StartServer(port, dataPath: broken);
+            app.Start();
+            Assert.Contains("GetAnsw [[]]", app.Server.Calls);
+            Assert.Equal("Fehler beim Laden der Daten vom Server", app.LastAlert.Title);
+
             app.StartServer(port, authCode: "ANOTHER_CODE");
             app.Start();
             Assert.Equal("Aktualisierung", app.LastAlert.Title);
