@@ -254,12 +254,13 @@ namespace ProfQuizMobileXF
 
             TotalPossiblePoints += 100;
 
-            double singlepoint = 100d / answers.Count();
+            // Only the answers shown in the five rows are scored; a sixth answer has no row and no
+            // AwChecked slot, so it is left out of the count as well.
+            int answerCount = Math.Min(answers.Count(), AwChecked.Length);
+            double singlepoint = 100d / answerCount;
             double negativepoint = -10;
 
-            // Only the first answers.Count() slots are scored. AwChecked and the five rows have
-            // fixed length 5, so a sixth answer would index past AwChecked.
-            for (int i = 0; i < answers.Count(); i++)
+            for (int i = 0; i < answerCount; i++)
             {
                 if (AwChecked[i]) // Antwort ausgewählt
                 {
@@ -421,11 +422,20 @@ namespace ProfQuizMobileXF
             {
                 // A missing picture is fetched before it is read from the repo. Without the sync,
                 // GetImage would be asked for an image that is not stored locally.
-                if (!repo.HasImage(question.Image_ID)) // Image-Cache
+                try
                 {
-                    await ProfQuizMobileXF.Db.Sync.SyncSomeImages(repo, new int[] { question.Id });
+                    if (!repo.HasImage(question.Image_ID)) // Image-Cache
+                    {
+                        await ProfQuizMobileXF.Db.Sync.SyncSomeImages(repo, new int[] { question.Id });
+                    }
+                    SetImageButton(repo.GetImage(question.Image_ID).Data);
                 }
-                SetImageButton(repo.GetImage(question.Image_ID).Data);
+                catch (Exception ex)
+                {
+                    // The question shows without its picture; showing it again fetches it again.
+                    imgImage.Source = null;
+                    await DisplayAlert("Fehler beim Laden der Daten vom Server", ex.Message, "OK");
+                }
             }
             else
             {

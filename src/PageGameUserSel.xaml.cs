@@ -48,14 +48,27 @@ namespace ProfQuizMobileXF
         }
 
         /// <summary>
-        /// Runs on page creation and on every keystroke, with no cancellation, so an earlier slower
-        /// search can finish last and overwrite a newer result list.
+        /// Runs on page creation and on every keystroke, with no cancellation; a search whose text
+        /// has changed meanwhile is dropped, so an earlier slower search can't overwrite a newer list.
         /// </summary>
         private async void LoadUsers()
         {
             // A null Entry text is sent as an empty search; the current player's id is passed
             // along with the search text.
-            GameUsers = await Sync.Game_FindUser(gameUserId1, txtUserSearch.Text ?? "");
+            string search = txtUserSearch.Text ?? "";
+            List<GameUser> users;
+            try
+            {
+                users = await Sync.Game_FindUser(gameUserId1, search);
+            }
+            catch (Exception ex)
+            {
+                await DisplayAlert("Fehler beim Laden der Daten vom Server", ex.Message, "OK");
+                return;
+            }
+            if (search != (txtUserSearch.Text ?? ""))
+                return;
+            GameUsers = users;
             lvGameUser.ItemsSource = GameUsers;
         }
 

@@ -11,6 +11,9 @@ namespace ProfQuizMobileXF {
         
         private ProfQuizMobileXF.Db.Repo repo;
         
+        // The labels already drawn smaller on iOS, so a reappearing cell is not shrunk again.
+        private HashSet<global::Xamarin.Forms.Label> iOsSizeSmallered = new HashSet<global::Xamarin.Forms.Label>();
+        
         public string MyTitle {
             get {
                 return "Lernen nach Themen";
@@ -41,8 +44,8 @@ namespace ProfQuizMobileXF {
             global::Xamarin.Forms.Label lblProfName = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.Label>((global::Xamarin.Forms.ViewCell)sender, "lblProfName");
             lblProfName.TextColor = Config.MainColor;
             lblProfName.Text = lblProfName.Text.ToUpper();
-            if ((global::Xamarin.Forms.Device.RuntimePlatform == global::Xamarin.Forms.Device.iOS)) {
-                // On iOS the title is drawn 4 points smaller than the XAML size.
+            if ((global::Xamarin.Forms.Device.RuntimePlatform == global::Xamarin.Forms.Device.iOS) && iOsSizeSmallered.Add(lblProfName)) {
+                // On iOS the title is drawn 4 points smaller than the XAML size, once per label.
                 lblProfName.FontSize -= 4;
             }
         }

@@ -78,15 +78,23 @@ namespace ProfQuizMobileXF
 
         private async void SaveOnlineData(double percentage)
         {
-            if (gameId <= 0) // a new game has to be created
+            try
             {
-                // The percentage is rounded again and cast to short before it is sent. Example: 87
-                // is sent as 87.
-                await Db.Sync.Game_SaveGame1(gameUserId1, gameUserId2, profId, (short)Math.Round(percentage));
+                if (gameId <= 0) // a new game has to be created
+                {
+                    // The percentage is rounded again and cast to short before it is sent. Example: 87
+                    // is sent as 87.
+                    await Db.Sync.Game_SaveGame1(gameUserId1, gameUserId2, profId, (short)Math.Round(percentage));
+                }
+                else // game already exists
+                {
+                    await Db.Sync.Game_SaveResult2(gameId, (short)Math.Round(percentage));
+                }
             }
-            else // game already exists
+            catch (Exception ex)
             {
-                await Db.Sync.Game_SaveResult2(gameId, (short)Math.Round(percentage));
+                // A result the server did not take is told, so it is not taken for saved.
+                await DisplayAlert("Fehler beim Speichern", "Dein Ergebnis konnte nicht an den Server übermittelt werden.\r\n" + ex.Message, "OK");
             }
         }
 

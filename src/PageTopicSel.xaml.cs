@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Acr.UserDialogs;
 using Xamarin.Forms;
@@ -13,6 +14,8 @@ namespace ProfQuizMobileXF
     {
         private int profId;
         private Repo repo;
+        // The labels already drawn smaller on iOS, so a reappearing cell is not shrunk again.
+        private HashSet<Label> iOsSizeSmallered = new HashSet<Label>();
         
         public PageTopicSel(Repo repo, int profId, int MainTopId)
         {
@@ -44,9 +47,9 @@ namespace ProfQuizMobileXF
             // Overwriting Text replaces the bound value with an uppercased copy; a later rebinding
             // of this recycled cell restores the original title before the next Appearing.
             lProfName.Text = lProfName.Text.ToUpper();
-            // Each Appearing shrinks the font by another 4 on iOS, so a reappearing cell keeps
-            // getting smaller.
-            if (Device.RuntimePlatform == "iOS") lProfName.FontSize -= 4;
+            // On iOS the title is drawn 4 points smaller than the XAML size, once per label, so a
+            // reappearing cell keeps its size.
+            if (Device.RuntimePlatform == "iOS" && iOsSizeSmallered.Add(lProfName)) lProfName.FontSize -= 4;
         }
     }
 }

@@ -19,14 +19,16 @@ namespace ProfQuizMobileXF.Droid
     public class MainActivity : FormsApplicationActivity
     {
         IDisposable _sentry;
+        EventHandler<RaiseThrowableEventArgs> _reportException;
         protected override void OnCreate(Bundle bundle)
         {
             base.OnCreate(bundle);
             
             UserDialogs.Init(this);
             _sentry = SentrySdk.Init("https://YOUR_PUBLIC_KEY@o0.ingest.sentry.io/0");
-            // Unhandled Java-side exceptions are reported to Sentry as well.
-            AndroidEnvironment.UnhandledExceptionRaiser += (s, e) => SentrySdk.CaptureException(e.Exception);
+            // Unhandled Java-side exceptions are reported to Sentry as well, until OnDestroy.
+            _reportException = (s, e) => SentrySdk.CaptureException(e.Exception);
+            AndroidEnvironment.UnhandledExceptionRaiser += _reportException;
 
             Forms.Init(this, bundle);
             // Second UserDialogs setup, using a factory that returns this activity.
@@ -36,6 +38,7 @@ namespace ProfQuizMobileXF.Droid
 
         protected override void OnDestroy()
         { 
+            AndroidEnvironment.UnhandledExceptionRaiser -= _reportException;
             // Disposing the Sentry handle flushes queued events before the activity is gone.
             _sentry?.Dispose();
             base.OnDestroy();

@@ -1,5 +1,7 @@
+using System.IO;
 using System.Linq;
 using Acr.UserDialogs;
+using Newtonsoft.Json.Linq;
 using ProfQuizMobileXF.Models;
 using Xamarin.Forms;
 using Xunit;
@@ -26,12 +28,18 @@ namespace ProfQuizMobileXF.Tests
 
         static string Qid(AppSession app) => app.Find<Label>("lblQid").Text;
 
+        /// <summary>Waits until the game shows a question to answer, or the results: a question's
+        /// missing image is fetched before the question shows.</summary>
+        static void WaitForQuestion(AppSession app) => AppSession.WaitUntil(() => !(app.Top is PageGame)
+            || (app.Top.Title != null && app.Find<Label>("lblContinue").Text == "ANTWORTEN ÜBERPRÜFEN"));
+
         [Fact]
         public void ModeChoiceOpensSoloGameAndTopics()
         {
             using var app = new AppSession().Start();
             Open(app, LargeProfession, "imgModSolo");
             Assert.IsType<PageGame>(app.Top);
+            WaitForQuestion(app);
             app.Navigation.PopAsync().Wait();
 
             AppSession.Tap(app.Find<Image>("imgModTopics"));
@@ -97,14 +105,42 @@ namespace ProfQuizMobileXF.Tests
             using var app = new AppSession().Start();
             Open(app, LargeProfession, "imgModSolo");
             var asked = new System.Collections.Generic.List<string>();
+            WaitForQuestion(app);
             while (app.Top is PageGame)
             {
                 asked.Add(Qid(app));
                 AppSession.Tap(app.Find<Image>("imgAw1"));
                 Continue(app);
                 Continue(app);
+                WaitForQuestion(app);
             }
             Assert.Equal(new[] { 101, 102, 103, 104, 105, 106 }.Select(id => "QiD: " + id), asked.OrderBy(q => q));
+        }
+
+        [Fact]
+        public void SoloQuizScoresTheFiveShownRowsOfAQuestionWithSixAnswers()
+        {
+            using var app = new AppSession();
+            // Question 202 gets three more right answers: six in all, one more than the page has rows.
+            var data = JObject.Parse(File.ReadAllText(AppSession.DefaultData));
+            var right = new[] { "Grün-Gelb", "Stromstärke", "Strom I", "Stromfluss", "Ampere" };
+            for (int i = 2; i < right.Length; i++)
+                ((JArray)data["Answers"]).Add(new JObject { ["ID"] = 900 + i, ["Text"] = right[i], ["Correct"] = true, ["Qid"] = 202 });
+            string six = Path.Combine(app.Home, "six.json");
+            File.WriteAllText(six, data.ToString());
+            app.StartServer(new System.Uri(Config.ApiUrl).Port, dataPath: six);
+            app.Start();
+
+            Open(app, SmallProfession, "imgModSolo");
+            while (app.Top is PageGame)
+            {
+                var shown = Enumerable.Range(1, 5).Select(n => app.Find<Label>("lblAw" + n).Text);
+                foreach (string answer in shown.Where(right.Contains).ToList())
+                    app.Tick(answer);
+                Continue(app);
+                Continue(app);
+            }
+            Assert.Equal("200 / 200", app.Find<Label>("lblPoints").Text);
         }
 
         static void OpenTopicGleichstrom(AppSession app)
@@ -130,7 +166,8 @@ namespace ProfQuizMobileXF.Tests
             app.TapToolbar("◄");
             Assert.Equal("Frage 1/4", app.Top.Title);
             app.TapToolbar("►");
-            Assert.Equal(("Frage 2/4", "QiD: 103"), (app.Top.Title, Qid(app)));
+            AppSession.WaitUntil(() => app.Top.Title == "Frage 2/4");
+            Assert.Equal("QiD: 103", Qid(app));
             app.TapToolbar("►");
             Assert.Equal(("Frage 3/4", "QiD: 101"), (app.Top.Title, Qid(app)));
 
@@ -160,7 +197,18 @@ namespace ProfQuizMobileXF.Tests
         {
             using var app = new AppSession().Start();
             OpenTopicGleichstrom(app);
+            // Without the server the question shows without its image, and the failure is told.
+            int port = new System.Uri(Config.ApiUrl).Port;
+            app.Server.Dispose();
             app.TapToolbar("►");
+            AppSession.WaitUntil(() => app.Top.Title == "Frage 2/4");
+            Assert.Equal("Fehler beim Laden der Daten vom Server", app.LastAlert.Title);
+            Assert.Null(app.Find<Image>("imgImage").Source);
+
+            app.StartServer(port);
+            app.TapToolbar("◄");
+            app.TapToolbar("►");
+            AppSession.WaitUntil(() => app.Top.Title == "Frage 2/4");
             Assert.Equal("QiD: 103", Qid(app));
             Assert.Single(app.Server.Calls, c => c == "GetImg [[103]]");
             var image = Assert.IsType<StreamImageSource>(app.Find<Image>("imgImage").Source);
@@ -183,7 +231,7 @@ namespace ProfQuizMobileXF.Tests
             using var app = new AppSession().Start();
             OpenTopicGleichstrom(app);
             app.TapToolbar("►");
-            Assert.Equal("Frage 2/4", app.Top.Title);
+            AppSession.WaitUntil(() => app.Top.Title == "Frage 2/4");
 
             app.Menu("Von vorne beginnen");
             Assert.Equal(("Frage 1/4", "QiD: 102"), (app.Top.Title, Qid(app)));
