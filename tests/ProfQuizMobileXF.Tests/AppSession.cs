@@ -6,6 +6,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using Acr.UserDialogs;
+using Newtonsoft.Json.Linq;
 using ProfQuizMobileXF.Droid;
 using QuizServer;
 using Xamarin.Forms;
@@ -22,6 +23,8 @@ namespace ProfQuizMobileXF.Tests
         public const string AuthCode = "YOUR_AUTH_CODE";
 
         public string Home { get; }
+        /// <summary>The port of this session's quiz server, which QUIZ_API_HOST names.</summary>
+        public int Port { get; }
         public Server Server { get; private set; }
         public MainActivity Activity { get; private set; }
 
@@ -30,20 +33,30 @@ namespace ProfQuizMobileXF.Tests
             Home = Path.Combine(Path.GetTempPath(), "profquiz-test-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Home);
             Environment.SetEnvironmentVariable("HOME", Home);
-            int port = FreePort();
+            Port = FreePort();
             if (withServer)
-                StartServer(port, authCode, dataPath);
-            Environment.SetEnvironmentVariable("QUIZ_API_HOST", "http://127.0.0.1:" + port);
+                StartServer(authCode, dataPath);
+            Environment.SetEnvironmentVariable("QUIZ_API_HOST", "http://127.0.0.1:" + Port);
         }
 
         public static string DefaultData => Path.Combine(AppContext.BaseDirectory, "data.json");
 
         /// <summary>A new server on the same port, e.g. with changed content.</summary>
-        public void StartServer(int port, string authCode = AuthCode, string dataPath = null)
+        public void StartServer(string authCode = AuthCode, string dataPath = null)
         {
             Server?.Dispose();
-            Server = new Server(port, authCode, dataPath ?? DefaultData);
+            Server = new Server(Port, authCode, dataPath ?? DefaultData);
             Server.Start();
+        }
+
+        /// <summary>A new server on the same port whose content is the default data as changeData leaves it.</summary>
+        public void StartServer(Action<JObject> changeData)
+        {
+            var data = JObject.Parse(File.ReadAllText(DefaultData));
+            changeData(data);
+            string path = Path.Combine(Home, "changed.json");
+            File.WriteAllText(path, data.ToString());
+            StartServer(dataPath: path);
         }
 
         /// <summary>Android starts MainActivity; waits until the first screen is loaded.</summary>

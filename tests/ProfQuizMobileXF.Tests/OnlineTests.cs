@@ -116,7 +116,7 @@ namespace ProfQuizMobileXF.Tests
             AppSession.Tap(app.Find<Image>("imgNewGame"));
             app.WaitForNewItems("lvGameUser");
             app.Server.Dispose();
-            var silent = new TcpListener(IPAddress.Loopback, new System.Uri(Config.ApiUrl).Port);
+            var silent = new TcpListener(IPAddress.Loopback, app.Port);
             silent.Start();
             var clock = Stopwatch.StartNew();
             app.Find<Entry>("txtUserSearch").Text = "zwei";

@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using Acr.UserDialogs;
 using Newtonsoft.Json.Linq;
@@ -122,13 +121,12 @@ namespace ProfQuizMobileXF.Tests
         {
             using var app = new AppSession();
             // Question 202 gets three more right answers: six in all, one more than the page has rows.
-            var data = JObject.Parse(File.ReadAllText(AppSession.DefaultData));
             var right = new[] { "Grün-Gelb", "Stromstärke", "Strom I", "Stromfluss", "Ampere" };
-            for (int i = 2; i < right.Length; i++)
-                ((JArray)data["Answers"]).Add(new JObject { ["ID"] = 900 + i, ["Text"] = right[i], ["Correct"] = true, ["Qid"] = 202 });
-            string six = Path.Combine(app.Home, "six.json");
-            File.WriteAllText(six, data.ToString());
-            app.StartServer(new System.Uri(Config.ApiUrl).Port, dataPath: six);
+            app.StartServer(data =>
+            {
+                for (int i = 2; i < right.Length; i++)
+                    ((JArray)data["Answers"]).Add(new JObject { ["ID"] = 900 + i, ["Text"] = right[i], ["Correct"] = true, ["Qid"] = 202 });
+            });
             app.Start();
 
             Open(app, SmallProfession, "imgModSolo");
@@ -198,14 +196,13 @@ namespace ProfQuizMobileXF.Tests
             using var app = new AppSession().Start();
             OpenTopicGleichstrom(app);
             // Without the server the question shows without its image, and the failure is told.
-            int port = new System.Uri(Config.ApiUrl).Port;
             app.Server.Dispose();
             app.TapToolbar("►");
             AppSession.WaitUntil(() => app.Top.Title == "Frage 2/4");
             Assert.Equal("Fehler beim Laden der Daten vom Server", app.LastAlert.Title);
             Assert.Null(app.Find<Image>("imgImage").Source);
 
-            app.StartServer(port);
+            app.StartServer();
             app.TapToolbar("◄");
             app.TapToolbar("►");
             AppSession.WaitUntil(() => app.Top.Title == "Frage 2/4");

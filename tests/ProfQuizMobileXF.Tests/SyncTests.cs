@@ -1,7 +1,6 @@
 using System.IO;
 using System.Linq;
 using Acr.UserDialogs;
-using Newtonsoft.Json.Linq;
 using ProfQuizMobileXF.Db;
 using ProfQuizMobileXF.Models;
 using SQLite;
@@ -39,14 +38,13 @@ namespace ProfQuizMobileXF.Tests
             }
 
             // The server raises question 103 and main topic 1, whose stamp stays older than topic 1's.
-            var data = JObject.Parse(File.ReadAllText(AppSession.DefaultData));
-            data["Questions"].Single(q => (int)q["ID"] == 103)["LastModified"] = (long)data["Questions"][0]["LastModified"] + 1;
-            var mainTopic = data["MainTopics"].Single(t => (int)t["ID"] == 1);
-            mainTopic["LastModified"] = (long)mainTopic["LastModified"] + 1;
-            mainTopic["Title"] = "Elektrotechnik und Elektronik";
-            string changed = Path.Combine(app.Home, "changed.json");
-            File.WriteAllText(changed, data.ToString());
-            app.StartServer(new System.Uri(Config.ApiUrl).Port, dataPath: changed);
+            app.StartServer(data =>
+            {
+                data["Questions"].Single(q => (int)q["ID"] == 103)["LastModified"] = (long)data["Questions"][0]["LastModified"] + 1;
+                var mainTopic = data["MainTopics"].Single(t => (int)t["ID"] == 1);
+                mainTopic["LastModified"] = (long)mainTopic["LastModified"] + 1;
+                mainTopic["Title"] = "Elektrotechnik und Elektronik";
+            });
 
             app.Start();
 
@@ -72,7 +70,6 @@ namespace ProfQuizMobileXF.Tests
         public void UnreachableServerKeepsStoredContentAndOutdatedAppEmptiesIt()
         {
             using var app = new AppSession().Start();
-            int port = new System.Uri(Config.ApiUrl).Port;
 
             app.Server.Dispose();
             app.Start();
@@ -80,16 +77,12 @@ namespace ProfQuizMobileXF.Tests
             Assert.Equal(2, ProfessionRows(app).Length);
 
             // A load that fails after the ids came is told the same way.
-            var data = JObject.Parse(File.ReadAllText(AppSession.DefaultData));
-            data.Remove("Answers");
-            string broken = Path.Combine(app.Home, "broken.json");
-            File.WriteAllText(broken, data.ToString());
-            app.StartServer(port, dataPath: broken);
+            app.StartServer(data => data.Remove("Answers"));
             app.Start();
             Assert.Contains("GetAnsw [[]]", app.Server.Calls);
             Assert.Equal("Fehler beim Laden der Daten vom Server", app.LastAlert.Title);
 
-            app.StartServer(port, authCode: "ANOTHER_CODE");
+            app.StartServer(authCode: "ANOTHER_CODE");
             app.Start();
             Assert.Equal("Aktualisierung", app.LastAlert.Title);
             Assert.Empty(ProfessionRows(app));
