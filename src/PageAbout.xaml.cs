@@ -24,7 +24,7 @@ namespace ProfQuizMobileXF
         {
             InitializeComponent();
 
-            lblAppName.Text = "Mechatronik-Quiz";
+            lblAppName.Text = Config.AppTitle;
             lblAppVersion.Text = AppSettings.AppVersion;
         }
 

@@ -15,7 +15,7 @@ namespace ProfQuizMobileXF.Droid
     /// Orientation and screen size changes do not recreate the activity, so OnCreate runs once per
     /// launch.
     /// </summary>
-    [Activity(Label = "Mechatronik-Quiz", Icon = "@drawable/icon_mech",  MainLauncher = true, ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.ScreenSize)]
+    [Activity(Label = Config.AppTitle, Icon = Config.AppIconAndroid,  MainLauncher = true, ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.ScreenSize)]
     public class MainActivity : FormsApplicationActivity
     {
         IDisposable _sentry;
