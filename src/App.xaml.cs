@@ -1,7 +1,6 @@
 using Acr.UserDialogs;
 using System;
 using Xamarin.Forms;
-using Plugin.XamJam.Screen;
 using System.Collections.Generic;
 using System.Linq;
 using Xamarin.Essentials;
@@ -115,7 +114,6 @@ namespace ProfQuizMobileXF
         private void myGrid_SizeChanged(object sender, EventArgs e)
         {
             var Grid = (Xamarin.Forms.Grid)sender;
-            var FullX = CrossScreen.Current.Size;
             var MaxX = 500;
             var MinX = 800;
             var X1 = 650;

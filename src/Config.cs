@@ -19,7 +19,7 @@ namespace ProfQuizMobileXF
             {
                 // The resource key is built from VariantName, e.g. "Template_Mech"; the indexer
                 // throws if the application resources hold no such key.
-                return ((Application)Xamarin.Forms.Application.Current).Resources["Template_" + VariantName];
+                return Application.Current.Resources["Template_" + VariantName];
             }
         }
 

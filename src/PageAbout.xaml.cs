@@ -3,7 +3,6 @@ namespace ProfQuizMobileXF
     using Acr.UserDialogs;
     using Newtonsoft.Json;
     using Plugin.DeviceInfo;
-    using Plugin.XamJam.Screen;
     using Sentry;
     using Xamarin.Essentials;
     using Xamarin.Forms;

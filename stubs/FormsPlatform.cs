@@ -15,7 +15,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Android.App;
 using Android.OS;
-using Plugin.XamJam.Screen;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Platform.Android;
 
@@ -42,6 +41,14 @@ namespace Xamarin.Forms.Platform.Android
         {
             HeadlessRenderer.Show(application);
         }
+    }
+
+    /// <summary>The size of the stand-in device's screen, in device-independent units.</summary>
+    public static class StandInScreen
+    {
+        public const double Width = 411;
+        public const double Height = 820;
+        public const double ScalingFactor = 2.625;
     }
 
     public class Alert

@@ -1,5 +1,5 @@
-// Stand-ins for the plug-ins no registry serves here (Xam.Plugin.DeviceInfo, Plugin.XamJam.Screen)
-// and for Xamarin.Essentials' AppInfo, whose portable build throws. Only the members the app calls.
+// Stand-ins for the plug-in no registry serves here (Xam.Plugin.DeviceInfo) and
+// for Xamarin.Essentials' AppInfo, whose portable build throws. Only the members the app calls.
 using System;
 using System.IO;
 using System.Xml.Linq;
@@ -41,33 +41,6 @@ namespace Plugin.DeviceInfo
     public static class CrossDeviceInfo
     {
         public static DeviceInfoImplementation Current { get; } = new DeviceInfoImplementation();
-    }
-}
-
-namespace Plugin.XamJam.Screen
-{
-    public struct ScreenSize
-    {
-        public double Width { get; set; }
-        public double Height { get; set; }
-    }
-
-    public class ScreenImplementation
-    {
-        public ScreenSize Size => new ScreenSize { Width = StandInScreen.Width, Height = StandInScreen.Height };
-    }
-
-    public static class CrossScreen
-    {
-        public static ScreenImplementation Current { get; } = new ScreenImplementation();
-    }
-
-    /// <summary>The size of the stand-in device's screen, in device-independent units.</summary>
-    public static class StandInScreen
-    {
-        public const double Width = 411;
-        public const double Height = 820;
-        public const double ScalingFactor = 2.625;
     }
 }
 

@@ -2,7 +2,6 @@ using ProfQuizMobileXF.Models;
 using SQLite;
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Linq;
 
 namespace ProfQuizMobileXF.Db
@@ -55,14 +54,12 @@ namespace ProfQuizMobileXF.Db
         /// </summary>
         public void AddGenericAll(IEnumerable<IModel> objs)
         {
-            Stopwatch sw = Stopwatch.StartNew();
             con.BeginTransaction();
             foreach (IModel obj in objs)
             {
                 con.InsertOrReplace(obj);
             }
             con.Commit();
-            sw.Stop();
         }
 
         public IEnumerable<Profession> GetProfessions()

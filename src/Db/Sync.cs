@@ -5,7 +5,6 @@ using Newtonsoft.Json.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
-using System.Diagnostics;
 
 namespace ProfQuizMobileXF.Db
 {
@@ -61,7 +60,7 @@ namespace ProfQuizMobileXF.Db
 			ja.Add(Name);
 			ja.Add(Email);
 			ja.Add(Message);
-			string joStr = await CallMethod("SendFeedback", ja.ToString());
+			await CallMethod("SendFeedback", ja.ToString());
 			return true;
 		}
 
@@ -98,8 +97,6 @@ namespace ProfQuizMobileXF.Db
 		/// </summary>
 		private static async Task LoadDataAndStore<DbType>(int[] Ids, Repo repo)  where DbType : IModel
 		{
-			Stopwatch sw = new Stopwatch();
-			sw.Start();
 			string MethodName = "";
 			if (typeof(DbType) == typeof(Profession))
 				MethodName = "GetProfs";
@@ -126,15 +123,12 @@ namespace ProfQuizMobileXF.Db
 
 			// Params wrap the id list in an outer array, so the server receives one argument
 			// holding all ids, e.g. [[3,7,9]].
-			string joStr = await CallMethod(MethodName, "["+ExternsionMethods.ToJsonArrayString(Ids)+"]");
+			string joStr = await CallMethod(MethodName, "["+Ids.ToJsonArrayString()+"]");
 			JObject ret = JObject.Parse(joStr);
 			var Items = (JArray)ret["result"];
-			sw.Stop();
-			sw.Restart();
 			List<IModel> models_save = new List<IModel>();
 			foreach (JToken item in Items) {
-				// Placeholder only; each branch below replaces it with the parsed model.
-				IModel m = new Profession();
+				IModel m;
 				if (typeof(DbType) == typeof(Profession))
 					m = Profession.FromJson((JObject)item);
 				else
@@ -162,7 +156,6 @@ namespace ProfQuizMobileXF.Db
 			// All models of one type are saved in a single call after the whole response is
 			// parsed.
 			repo.AddGenericAll(models_save);	
-			sw.Stop();
 		}
 
 		private static async Task<string> CallMethod(string MethodName, string Params)
