@@ -114,12 +114,12 @@ namespace ProfQuizMobileXF
         private void myGrid_SizeChanged(object sender, EventArgs e)
         {
             var Grid = (Xamarin.Forms.Grid)sender;
-            var MaxX = 500;
-            var MinX = 800;
-            var X1 = 650;
+            var NarrowX = 500;
+            var WideFromX = 800;
+            var WideX = 650;
 
             // Completly small: Full
-            if (Grid.Width < MaxX)
+            if (Grid.Width < NarrowX)
             {
                 Grid.ColumnDefinitions[0].Width = 0;
                 Grid.ColumnDefinitions[1].Width = Grid.Width - 0;
@@ -128,7 +128,7 @@ namespace ProfQuizMobileXF
             else
             {
                 Grid.ColumnDefinitions[0].Width = new GridLength(1, GridUnitType.Star);
-                Grid.ColumnDefinitions[1].Width = (Grid.Width>MinX?X1:MaxX);
+                Grid.ColumnDefinitions[1].Width = (Grid.Width>WideFromX?WideX:NarrowX);
                 Grid.ColumnDefinitions[2].Width = new GridLength(1, GridUnitType.Star);
             }
         }
