@@ -1,14 +1,16 @@
+using ProfQuizMobileXF.Db;
+using ProfQuizMobileXF.Models;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace ProfQuizMobileXF {
     
     
-    [global::Xamarin.Forms.Xaml.XamlCompilationAttribute(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
-    public partial class PageImage : global::Xamarin.Forms.ContentPage {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class PageImage : ContentPage {
 
         
-        public PageImage(global::ProfQuizMobileXF.Db.Repo repo, global::Xamarin.Forms.ImageSource imgSource, ProfQuizMobileXF.Models.Question question) {
+        public PageImage(Repo repo, ImageSource imgSource, Question question) {
 
             this.InitializeComponent();
 

@@ -1,18 +1,21 @@
 namespace ProfQuizMobileXF {
-    using global::System;
-    using global::System.Collections.Generic;
-    using global::System.Linq;
+    using System;
+    using System.Collections.Generic;
+    using System.Linq;
+    using ProfQuizMobileXF.Db;
+    using ProfQuizMobileXF.Models;
+    using Xamarin.Forms;
+    using Xamarin.Forms.Xaml;
     
-    
-    [global::Xamarin.Forms.Xaml.XamlCompilationAttribute(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
-    public partial class PageMainTopicSel : global::Xamarin.Forms.ContentPage {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class PageMainTopicSel : ContentPage {
         
         private int profId;
         
-        private ProfQuizMobileXF.Db.Repo repo;
+        private Repo repo;
         
         // The labels already drawn smaller on iOS, so a reappearing cell is not shrunk again.
-        private HashSet<global::Xamarin.Forms.Label> iOsSizeSmallered = new HashSet<global::Xamarin.Forms.Label>();
+        private HashSet<Label> iOsSizeSmallered = new HashSet<Label>();
         
         public string MyTitle {
             get {
@@ -20,7 +23,7 @@ namespace ProfQuizMobileXF {
             }
         }
         
-        public PageMainTopicSel(ProfQuizMobileXF.Db.Repo repo, int profId) {
+        public PageMainTopicSel(Repo repo, int profId) {
             this.InitializeComponent();
             // The page binds to itself so the XAML Title binding reads MyTitle.
             this.BindingContext = this;
@@ -31,20 +34,20 @@ namespace ProfQuizMobileXF {
             this.lvTopics.ItemsSource = repo.getMainTopicsForProfession(profId).OrderBy(t => t.Title);
         }
         
-        private async void lvTopics_ItemTapped(object sender, global::Xamarin.Forms.ItemTappedEventArgs e) {
+        private async void lvTopics_ItemTapped(object sender, ItemTappedEventArgs e) {
             // e.Item is the tapped row, which is always a MainTopic because ItemsSource holds only
             // MainTopics.
-            int topicId = ((ProfQuizMobileXF.Models.MainTopic)e.Item).Id;
+            int topicId = ((MainTopic)e.Item).Id;
             await this.Navigation.PushAsync(new PageTopicSel(repo, profId, topicId));
         }
         
-        private void ViewCell_Appearing(object sender, System.EventArgs e) {
+        private void ViewCell_Appearing(object sender, EventArgs e) {
             // Each cell has its own name scope, so the label is looked up within the cell that
             // fired, not the page.
-            global::Xamarin.Forms.Label lblProfName = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.Label>((global::Xamarin.Forms.ViewCell)sender, "lblProfName");
+            Label lblProfName = ((ViewCell)sender).FindByName<Label>("lblProfName");
             lblProfName.TextColor = Config.MainColor;
             lblProfName.Text = lblProfName.Text.ToUpper();
-            if ((global::Xamarin.Forms.Device.RuntimePlatform == global::Xamarin.Forms.Device.iOS) && iOsSizeSmallered.Add(lblProfName)) {
+            if ((Device.RuntimePlatform == Device.iOS) && iOsSizeSmallered.Add(lblProfName)) {
                 // On iOS the title is drawn 4 points smaller than the XAML size, once per label.
                 lblProfName.FontSize -= 4;
             }
