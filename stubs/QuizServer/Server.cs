@@ -144,8 +144,7 @@ namespace QuizServer
                 case "GetPQs": return ByIds("ProfessionQuestions", "ID", args);
                 case "GetAnsw": return ByIds("Answers", "Qid", args);
                 case "GetImg":
-                    var ids = args[0].Select(i => (int)i).ToList();
-                    return new JArray(Rows("Questions").Where(q => ids.Contains((int)q["ID"]) && (int)q["ImgId"] > 0)
+                    return new JArray(ByIds("Questions", "ID", args).Where(q => (int)q["ImgId"] > 0)
                         .Select(q => new JObject { ["ID"] = q["ImgId"], ["B64"] = data["Images"][(string)q["ImgId"]] }));
                 case "SendFeedback":
                     lock (gate) feedback.Add(args);

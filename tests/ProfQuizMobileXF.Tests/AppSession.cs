@@ -91,6 +91,11 @@ namespace ProfQuizMobileXF.Tests
 
         public void Tick(string answer) => Tap(Find<Image>("imgAw" + AnswerRow(answer)));
 
+        /// <summary>The text of this label in each row the list shows.</summary>
+        public string[] RowTexts(string listName, string labelName) =>
+            ((ITemplatedItemsView<Cell>)Find<ListView>(listName)).TemplatedItems
+                .Select(c => ((ViewCell)c).FindByName<Label>(labelName).Text).ToArray();
+
         public void TapRow(string listName, int index) => Find<ListView>(listName).NotifyRowTapped(index, null);
 
         public void TapToolbar(string text) =>

@@ -144,12 +144,10 @@ namespace ProfQuizMobileXF.Tests
         static void OpenTopicGleichstrom(AppSession app)
         {
             Open(app, LargeProfession, "imgModTopics");
-            var mainTopics = ((ITemplatedItemsView<Cell>)app.Find<ListView>("lvTopics")).TemplatedItems;
-            Assert.Equal(new[] { "ELEKTROTECHNIK", "WERKSTOFFE" }, mainTopics.Select(c => ((ViewCell)c).FindByName<Label>("lblProfName").Text));
+            Assert.Equal(new[] { "ELEKTROTECHNIK", "WERKSTOFFE" }, app.RowTexts("lvTopics", "lblProfName"));
             app.TapRow("lvTopics", 0);
             Assert.IsType<PageTopicSel>(app.Top);
-            var topics = ((ITemplatedItemsView<Cell>)app.Find<ListView>("lvTopics")).TemplatedItems;
-            Assert.Equal(new[] { "GLEICHSTROM", "WECHSELSTROM" }, topics.Select(c => ((ViewCell)c).FindByName<Label>("lblProfName").Text));
+            Assert.Equal(new[] { "GLEICHSTROM", "WECHSELSTROM" }, app.RowTexts("lvTopics", "lblProfName"));
             app.TapRow("lvTopics", 0);
             Assert.IsType<PageGame>(app.Top);
         }

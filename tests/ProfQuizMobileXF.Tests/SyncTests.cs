@@ -14,9 +14,7 @@ namespace ProfQuizMobileXF.Tests
         static SQLiteConnection Db(AppSession app) =>
             new SQLiteConnection(Path.Combine(app.Home, "Documents", "ProfQuiz.db"));
 
-        static string[] ProfessionRows(AppSession app) =>
-            ((ITemplatedItemsView<Cell>)app.Find<ListView>("lvProfessions")).TemplatedItems
-                .Select(c => ((ViewCell)c).FindByName<Label>("lbl2").Text).ToArray();
+        static string[] ProfessionRows(AppSession app) => app.RowTexts("lvProfessions", "lbl2");
 
         [Fact]
         public void FirstStartStoresAllContentAndALaterStartFetchesOnlyWhatChanged()
